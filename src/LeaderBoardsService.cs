@@ -61,5 +61,7 @@ public class LeaderBoardsService: MonoBehaviour
 
     public static void SendScore(int level, int score)
     {
+        // Reported to the board LoadScores reads.
+        Social.ReportScore(score, "Leaderboard" + level.ToString(), result => { });
     }
 }

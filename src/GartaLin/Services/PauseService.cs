@@ -89,6 +89,7 @@ namespace GartaLin.Services
 
         public void OnButtonContinue()
         {
+            SoundManager.GetInstance().Toggle(true);
             inputService.Pop();
             panelTransform.gameObject.SetActive(false);
             Camera.main.GetComponent<Blur>().enabled = false;

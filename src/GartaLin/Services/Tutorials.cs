@@ -48,7 +48,7 @@ namespace GartaLin.Services
                 return;
             }
 
-            if (x.inputType == InputType.LEFT_CLICK)
+            if (x.inputType == eInputType.NORMAL)
             {
                 if (currentTarget != null && currentType == eTutorialType.ANYKEY)
                 {
@@ -64,7 +64,7 @@ namespace GartaLin.Services
                 return;
             }
 
-            if (x.inputType == InputType.LEFT_CLICK)
+            if (x.inputType == eInputType.NORMAL)
             {
                 // A successful stop here resets currentType to NONE, so the ANYKEY check below
                 // cannot stop a second time.

@@ -1,0 +1,252 @@
+// Stand-in for the Unity engine API (UnityEngine): the player loop driven by the host (Engine), Time, Input, Screen and scene loading.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public static class Engine
+    {
+        internal const string DontDestroyScene = "DontDestroyOnLoad";
+        internal static readonly List<GameObject> objects = new List<GameObject>();
+        internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
+        internal static readonly List<AsyncOperation> pendingOperations = new List<AsyncOperation>();
+        internal static readonly List<KeyValuePair<Object, double>> delayedDestroys = new List<KeyValuePair<Object, double>>();
+        internal static int deferAwake;
+        public static Action<string> SceneBuilder;
+        public static string ActiveScene { get; private set; } = "";
+
+        public static void Step(float dt)
+        {
+            Time.Advance(dt);
+            foreach (AsyncOperation op in pendingOperations.ToArray())
+            {
+                if (!op.allowSceneActivation) continue;
+                op.Complete();
+                pendingOperations.Remove(op);
+            }
+            List<MonoBehaviour> behaviours = Behaviours();
+            foreach (MonoBehaviour mb in behaviours)
+            {
+                if (!mb.Live || !mb.enabled || !mb.awoken || mb.started) continue;
+                mb.started = true;
+                if (Messages.Call(mb, "Start") is IEnumerator routine) mb.StartCoroutine(routine);
+            }
+            foreach (MonoBehaviour mb in behaviours)
+            {
+                if (mb.Live && mb.enabled && mb.started) Messages.Call(mb, "Update");
+            }
+            foreach (Coroutine co in coroutines.ToArray())
+            {
+                if (!co.done && co.owner.Live && co.Ready()) co.Advance();
+            }
+            foreach (MonoBehaviour mb in behaviours)
+            {
+                if (mb.Live && mb.enabled && mb.started) Messages.Call(mb, "LateUpdate");
+            }
+            foreach (Coroutine co in coroutines.ToArray())
+            {
+                if (!co.done && co.owner.Live && co.waitFor is WaitForEndOfFrame) co.Advance();
+            }
+            foreach (KeyValuePair<Object, double> pending in delayedDestroys.ToArray())
+            {
+                if (pending.Value > Time.timeD) continue;
+                delayedDestroys.Remove(pending);
+                Object.Destroy(pending.Key);
+            }
+            Input.EndFrame();
+        }
+
+        public static void SetTouch(TouchPhase phase, Vector2 position) => Input.SetTouch(phase, position);
+        public static void ClearTouch() => Input.SetTouches(new Touch[0]);
+        public static void PressKey(KeyCode key) => Input.Press(key);
+
+        public static void SendApplicationPause(bool paused)
+        {
+            foreach (MonoBehaviour mb in Behaviours())
+            {
+                if (mb.Live && mb.awoken) Messages.Invoke(mb, "OnApplicationPause", paused, true, out _);
+            }
+        }
+
+        public static void Reset()
+        {
+            foreach (GameObject go in Roots(null)) Object.Destroy(go);
+            objects.Clear();
+            coroutines.Clear();
+            pendingOperations.Clear();
+            delayedDestroys.Clear();
+            deferAwake = 0;
+            ActiveScene = "";
+            Time.Reset();
+            Input.Reset();
+            PlayerPrefs.DeleteAll();
+            Social.Reset();
+            Random.InitState(0);
+        }
+
+        internal static void LoadScene(string sceneName)
+        {
+            foreach (GameObject go in Roots(ActiveScene)) Object.Destroy(go);
+            ActiveScene = sceneName;
+            Debug.Log("Scene loaded: " + sceneName);
+            if (SceneBuilder == null) return;
+            deferAwake++;
+            try
+            {
+                SceneBuilder(sceneName);
+            }
+            finally
+            {
+                deferAwake--;
+            }
+            if (deferAwake > 0) return;
+            foreach (MonoBehaviour mb in Behaviours())
+            {
+                if (!mb.awoken && mb.Live) Messages.Wake(mb);
+            }
+        }
+
+        private static List<MonoBehaviour> Behaviours() => objects.Where(go => go.activeInHierarchy).SelectMany(go => go.components.OfType<MonoBehaviour>()).ToList();
+        private static List<GameObject> Roots(string scene) => objects.Where(go => go.transform.parentRef is null && (scene == null || go.sceneName == scene)).ToList();
+    }
+
+    public class AsyncOperation : YieldInstruction
+    {
+        public bool isDone { get; private set; }
+        public float progress { get; private set; } = 0.9f;
+        public bool allowSceneActivation { get; set; } = true;
+
+        internal void Complete()
+        {
+            isDone = true;
+            progress = 1f;
+        }
+    }
+
+    public static class Time
+    {
+        internal static double timeD;
+        private static double unscaledD;
+        public static float deltaTime { get; private set; }
+        public static float unscaledDeltaTime { get; private set; }
+        public static float time => (float)timeD;
+        public static float unscaledTime => (float)unscaledD;
+        public static float realtimeSinceStartup => (float)unscaledD;
+        public static float timeScale { get; set; } = 1f;
+        public static int frameCount { get; private set; }
+
+        internal static void Advance(float dt)
+        {
+            unscaledDeltaTime = dt;
+            deltaTime = dt * timeScale;
+            timeD += deltaTime;
+            unscaledD += dt;
+            frameCount++;
+        }
+
+        internal static void Reset()
+        {
+            timeD = 0;
+            unscaledD = 0;
+            deltaTime = 0f;
+            unscaledDeltaTime = 0f;
+            timeScale = 1f;
+            frameCount = 0;
+        }
+    }
+
+    public enum TouchPhase
+    {
+        Began,
+        Moved,
+        Stationary,
+        Ended,
+        Canceled
+    }
+
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public TouchPhase phase { get; set; }
+    }
+
+    public enum KeyCode
+    {
+        None = 0,
+        Backspace = 8,
+        Tab = 9,
+        Return = 13,
+        Escape = 27,
+        Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        UpArrow = 273, DownArrow, RightArrow, LeftArrow,
+        Mouse0 = 323, Mouse1, Mouse2
+    }
+
+    public static class Input
+    {
+        private static Touch[] current = new Touch[0];
+        private static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
+        public static Touch[] touches => (Touch[])current.Clone();
+        public static int touchCount => current.Length;
+        public static Touch GetTouch(int index) => current[index];
+        public static Vector3 mousePosition { get; private set; }
+        public static bool anyKeyDown => pressed.Count > 0;
+        public static bool GetKeyDown(KeyCode key) => pressed.Contains(key);
+        public static bool GetKey(KeyCode key) => pressed.Contains(key);
+        public static bool GetMouseButtonDown(int button) => pressed.Contains(KeyCode.Mouse0 + button);
+
+        internal static void SetTouch(TouchPhase phase, Vector2 position)
+        {
+            SetTouches(new[] { new Touch { fingerId = 0, phase = phase, position = position } });
+            mousePosition = position;
+        }
+
+        internal static void SetTouches(Touch[] touchesNow) => current = touchesNow;
+        internal static void Press(KeyCode key) => pressed.Add(key);
+        internal static void EndFrame() => pressed.Clear();
+
+        internal static void Reset()
+        {
+            current = new Touch[0];
+            pressed.Clear();
+            mousePosition = Vector3.zero;
+        }
+    }
+
+    public static class Screen
+    {
+        public static int width { get; set; } = 1920;
+        public static int height { get; set; } = 1080;
+    }
+}
+
+namespace UnityEngine.SceneManagement
+{
+    public struct Scene
+    {
+        private readonly string sceneName;
+        internal Scene(string sceneName) => this.sceneName = sceneName;
+        public string name => sceneName;
+        public bool IsValid() => sceneName != null;
+    }
+
+    public static class SceneManager
+    {
+        public static Scene GetActiveScene() => new Scene(Engine.ActiveScene);
+
+        public static AsyncOperation LoadSceneAsync(string sceneName)
+        {
+            var op = new AsyncOperation();
+            Engine.pendingOperations.Add(op);
+            Engine.LoadScene(sceneName);
+            return op;
+        }
+
+        public static void LoadScene(string sceneName) => Engine.LoadScene(sceneName);
+    }
+}
