@@ -21,7 +21,7 @@ namespace GartaLin.Tests
         public static void Reset()
         {
             Engine.Reset();
-            Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "gartalin-tests");
+            Application.persistentDataPath = Path.Combine(System.AppContext.BaseDirectory, "test-data");
             if (Directory.Exists(Application.persistentDataPath))
             {
                 Directory.Delete(Application.persistentDataPath, true);

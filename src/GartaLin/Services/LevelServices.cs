@@ -53,7 +53,8 @@ namespace GartaLin.Services
             {
                 dayLength = uFrameKernel.Container.Resolve<LevelSettingsService>().GetConfig().GetFloat("daylength", 10f);
             });
-            OnEvent<PauseEvent>().Subscribe(x => paused = x.flag);
+            // A false flag comes only while a pausing frame is still on top, so it never unpauses.
+            OnEvent<PauseEvent>().Subscribe(x => paused |= x.flag);
         }
 
         public void Update()

@@ -1,0 +1,96 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Assets.Game.Components;
+using GartaLin.Classes;
+using GartaLin.Components;
+using GartaLin.Example;
+using Xunit;
+
+namespace GartaLin.Tests
+{
+    public class MapTests
+    {
+        private static string Play(string button, bool fullVersion = false)
+        {
+            PauseTests.LoadThroughPreloader(UIGlobalMapWindow.GetMapScene());
+            PlayerPrefs.SetInt("full_version", fullVersion ? 1 : 0);
+            Host.Click(button);
+            Host.Click("Play");
+            Host.Wait(3);
+            return Engine.ActiveScene;
+        }
+
+        private static int SelectedOnStart(int saved, int unlocked, bool moveForward = true)
+        {
+            Game.Reset();
+            var profile = UserProfileManager.GetInstance().GetCurrentProfile();
+            profile.storage["latest_map_button"] = saved;
+            profile.storage[profile.MODE_PREFIX(UILevelMapAdvancedButton.GetLevelKey(unlocked))] = true;
+            profile.SetMoveMapForward(moveForward);
+            var root = new GameObject("map");
+            root.SetActive(false);
+            var window = root.AddComponent<UIGlobalMapWindow>();
+            window.scrollRect = root.AddComponent<ScrollRect>();
+            window.scoreText = root.AddComponent<Text>();
+            for (int i = 0; i <= 54; i++)
+            {
+                var button = new GameObject("level" + i);
+                button.transform.SetParent(root.transform);
+                button.AddComponent<Button>();
+                button.AddComponent<UILevelMapAdvancedButton>();
+            }
+            root.SetActive(true);
+            Host.Step(2);
+            return root.GetComponentsInChildren<UILevelMapAdvancedButton>().Single(x => x.Selected).levelNum;
+        }
+
+        [Fact]
+        public void Play_loads_the_level_of_the_clicked_button()
+        {
+            Assert.Equal("level2", Play("level2"));
+        }
+
+        [Fact]
+        public void The_saved_selection_moves_on_past_the_bonus_levels_when_asked_but_not_from_53()
+        {
+            Assert.Equal(44, SelectedOnStart(39, 44));
+            Assert.Equal(53, SelectedOnStart(53, 54));
+            Assert.Equal(39, SelectedOnStart(39, 44, false));
+        }
+
+        [Fact]
+        public void After_level_9_comes_its_comic_then_the_map_then_the_castle()
+        {
+            Game.Reset();
+            var profile = UserProfileManager.GetInstance().GetCurrentProfile();
+            Assert.Equal("comics2", UIGlobalMapWindow.GetNextSceneAfterLevel(9));
+            profile.storage["comics2_open"] = true;
+            Assert.Equal("map_ce", UIGlobalMapWindow.GetNextSceneAfterLevel(9));
+            profile.SetPuzzleCollected("0_9");
+            Assert.Equal("castle", UIGlobalMapWindow.GetNextSceneAfterLevel(9));
+        }
+
+        [Fact]
+        public void Level_10_opens_the_purchase_screen_until_the_full_version_is_owned()
+        {
+            Assert.Equal("appsell", Play("level10"));
+            Assert.Equal("level10", Play("level10", true));
+        }
+
+        [Fact]
+        public void Scores_hold_five_fillers_from_the_gold_time_and_the_reported_scores_sorted()
+        {
+            Game.Reset();
+            UILeaderboardWindow.sScoreRecord[] scores = null;
+            LeaderBoardsService.OnScoresReceive = x => scores = x;
+            LeaderBoardsService.LoadScoresAndCheck(1);
+            Assert.Equal(new[] { 900, 810, 450, 225, 135 }, scores.Select(x => x.score));
+
+            LeaderBoardsService.SendScore(1, 500);
+            LeaderBoardsService.SendScore(2, 5000);
+            LeaderBoardsService.LoadScores(1);
+            Assert.Equal(new[] { 900, 810, 500, 450, 225, 135 }, scores.Select(x => x.score));
+        }
+    }
+}
