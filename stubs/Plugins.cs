@@ -144,11 +144,6 @@ public static class BetterStreamingAssets
     {
         return File.ReadAllLines(FullPath(path));
     }
-
-    public static string ReadAllText(string path)
-    {
-        return File.ReadAllText(FullPath(path));
-    }
 }
 
 namespace UnityStandardAssets.ImageEffects
@@ -158,7 +153,5 @@ namespace UnityStandardAssets.ImageEffects
     /// </summary>
     public class Blur : MonoBehaviour
     {
-        public int iterations = 3;
-        public float blurSpread = 0.6f;
     }
 }

@@ -74,9 +74,7 @@ namespace uFrame.Kernel
 
     public enum SceneState
     {
-        Loading,
         Loaded,
-        Unloading,
         Unloaded
     }
 

@@ -12,7 +12,6 @@ namespace UnityEngine
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<AsyncOperation> pendingOperations = new List<AsyncOperation>();
-        internal static readonly List<KeyValuePair<Object, double>> delayedDestroys = new List<KeyValuePair<Object, double>>();
         internal static int deferAwake;
         public static Action<string> SceneBuilder;
         public static string ActiveScene { get; private set; } = "";
@@ -22,7 +21,6 @@ namespace UnityEngine
             Time.Advance(dt);
             foreach (AsyncOperation op in pendingOperations.ToArray())
             {
-                if (!op.allowSceneActivation) continue;
                 op.Complete();
                 pendingOperations.Remove(op);
             }
@@ -45,16 +43,6 @@ namespace UnityEngine
             {
                 if (mb.Live && mb.enabled && mb.started) Messages.Call(mb, "LateUpdate");
             }
-            foreach (Coroutine co in coroutines.ToArray())
-            {
-                if (!co.done && co.owner.Live && co.waitFor is WaitForEndOfFrame) co.Advance();
-            }
-            foreach (KeyValuePair<Object, double> pending in delayedDestroys.ToArray())
-            {
-                if (pending.Value > Time.timeD) continue;
-                delayedDestroys.Remove(pending);
-                Object.Destroy(pending.Key);
-            }
             Input.EndFrame();
         }
 
@@ -62,21 +50,12 @@ namespace UnityEngine
         public static void ClearTouch() => Input.SetTouches(new Touch[0]);
         public static void PressKey(KeyCode key) => Input.Press(key);
 
-        public static void SendApplicationPause(bool paused)
-        {
-            foreach (MonoBehaviour mb in Behaviours())
-            {
-                if (mb.Live && mb.awoken) Messages.Invoke(mb, "OnApplicationPause", paused, true, out _);
-            }
-        }
-
         public static void Reset()
         {
             foreach (GameObject go in Roots(null)) Object.Destroy(go);
             objects.Clear();
             coroutines.Clear();
             pendingOperations.Clear();
-            delayedDestroys.Clear();
             deferAwake = 0;
             ActiveScene = "";
             Time.Reset();
@@ -116,7 +95,6 @@ namespace UnityEngine
     {
         public bool isDone { get; private set; }
         public float progress { get; private set; } = 0.9f;
-        public bool allowSceneActivation { get; set; } = true;
 
         internal void Complete()
         {
@@ -132,7 +110,6 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float time => (float)timeD;
-        public static float unscaledTime => (float)unscaledD;
         public static float realtimeSinceStartup => (float)unscaledD;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
@@ -168,23 +145,16 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public TouchPhase phase { get; set; }
     }
 
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
-        Tab = 9,
         Return = 13,
         Escape = 27,
         Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        Mouse0 = 323, Mouse1, Mouse2
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z
     }
 
     public static class Input
@@ -193,16 +163,13 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
         public static Touch[] touches => (Touch[])current.Clone();
         public static int touchCount => current.Length;
-        public static Touch GetTouch(int index) => current[index];
         public static Vector3 mousePosition { get; private set; }
         public static bool anyKeyDown => pressed.Count > 0;
         public static bool GetKeyDown(KeyCode key) => pressed.Contains(key);
-        public static bool GetKey(KeyCode key) => pressed.Contains(key);
-        public static bool GetMouseButtonDown(int button) => pressed.Contains(KeyCode.Mouse0 + button);
 
         internal static void SetTouch(TouchPhase phase, Vector2 position)
         {
-            SetTouches(new[] { new Touch { fingerId = 0, phase = phase, position = position } });
+            SetTouches(new[] { new Touch { phase = phase, position = position } });
             mousePosition = position;
         }
 
@@ -220,8 +187,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; set; } = 1920;
-        public static int height { get; set; } = 1080;
+        public static int width { get; } = 1920;
+        public static int height { get; } = 1080;
     }
 }
 
@@ -232,7 +199,6 @@ namespace UnityEngine.SceneManagement
         private readonly string sceneName;
         internal Scene(string sceneName) => this.sceneName = sceneName;
         public string name => sceneName;
-        public bool IsValid() => sceneName != null;
     }
 
     public static class SceneManager

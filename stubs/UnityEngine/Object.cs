@@ -22,7 +22,6 @@ namespace UnityEngine
         public Object() => instanceId = ++nextInstanceId;
         public string name { get => NameHolder().objectName; set => NameHolder().objectName = value; }
         private Object NameHolder() => this is Component c && c.owner is not null ? c.owner : this;
-        public int GetInstanceID() => instanceId;
         public override string ToString() => name + " (" + GetType().FullName + ")";
         public override int GetHashCode() => instanceId;
 
@@ -80,12 +79,6 @@ namespace UnityEngine
             else obj.destroyed = true;
         }
 
-        public static void Destroy(Object obj, float t)
-        {
-            if (t <= 0f) Destroy(obj);
-            else Engine.delayedDestroys.Add(new KeyValuePair<Object, double>(obj, Time.timeD + t));
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.owner;
@@ -119,20 +112,13 @@ namespace UnityEngine
         internal GameObject owner;
         public GameObject gameObject => owner;
         public Transform transform => owner?.transform;
-        public string tag { get => owner.tag; set => owner.tag = value; }
         internal virtual void OnCloned() { }
         public T GetComponent<T>() => owner.GetComponent<T>();
-        public Component GetComponent(Type type) => owner.GetComponent(type);
-        public T[] GetComponents<T>() => owner.GetComponents<T>();
         public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive) => owner.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => owner.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => owner.GetComponentInParent<T>();
-        public void SendMessage(string methodName) => owner.SendMessage(methodName);
         public void SendMessage(string methodName, object value) => owner.SendMessage(methodName, value);
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => owner.SendMessage(methodName, value, options);
-        public void SendMessage(string methodName, SendMessageOptions options) => owner.SendMessage(methodName, options);
     }
 
     public class Behaviour : Component
@@ -175,11 +161,6 @@ namespace UnityEngine
             return co;
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null && ReferenceEquals(routine.owner, this)) routine.Stop();
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine co in Engine.coroutines.Where(co => ReferenceEquals(co.owner, this)).ToList()) co.Stop();
@@ -193,8 +174,6 @@ namespace UnityEngine
         internal readonly float seconds;
         public WaitForSeconds(float seconds) => this.seconds = seconds;
     }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     public sealed class Coroutine : YieldInstruction
     {
@@ -213,7 +192,7 @@ namespace UnityEngine
 
         internal bool Ready()
         {
-            if (waitFor is WaitForEndOfFrame || yieldFrame >= Time.frameCount) return false;
+            if (yieldFrame >= Time.frameCount) return false;
             if (waitFor is Coroutine inner) return inner.done;
             if (waitFor is AsyncOperation op) return op.isDone;
             if (waitFor is WaitForSeconds) return Time.timeD >= resumeTime;
@@ -230,7 +209,7 @@ namespace UnityEngine
             }
             catch (Exception e)
             {
-                Debug.LogException(e);
+                Debug.LogError(e);
                 more = false;
             }
             if (done) return;
@@ -268,7 +247,6 @@ namespace UnityEngine
         private bool selfActive = true;
         private bool destroying;
         internal string sceneName;
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, null) { }
 
         public GameObject(string name, params Type[] components)
@@ -367,13 +345,6 @@ namespace UnityEngine
         public Component AddComponent(Type componentType)
         {
             if (typeof(Transform).IsAssignableFrom(componentType)) return componentType == typeof(RectTransform) ? MakeRectTransform() : transformRef;
-            foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-            {
-                foreach (Type needed in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
-                {
-                    if (needed != null && GetComponent(needed) is null) AddComponent(needed);
-                }
-            }
             var component = (Component)Activator.CreateInstance(componentType, true);
             component.owner = this;
             components.Add(component);
@@ -403,9 +374,7 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
-        public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
-        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
         public T GetComponentInChildren<T>(bool includeInactive)
         {
@@ -440,9 +409,7 @@ namespace UnityEngine
             return default(T);
         }
 
-        public void SendMessage(string methodName) => Messages.Send(this, methodName, null, false, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value) => Messages.Send(this, methodName, value, true, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => Messages.Send(this, methodName, value, true, options);
         public void SendMessage(string methodName, SendMessageOptions options) => Messages.Send(this, methodName, null, false, options);
 
         internal void RemoveComponent(Component component)
@@ -553,7 +520,7 @@ namespace UnityEngine
         }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform parentRef;
         internal readonly List<Transform> children = new List<Transform>();
@@ -582,7 +549,6 @@ namespace UnityEngine
 
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
-        public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
         public Vector3 TransformPoint(Vector3 position) => this.position + Vector3.Scale(lossyScale, position);
         public void SetParent(Transform p) => SetParent(p, true);
 
@@ -711,7 +677,7 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
-                Debug.LogException(e.InnerException ?? e);
+                Debug.LogError(e.InnerException ?? e);
             }
             catch (ArgumentException e)
             {

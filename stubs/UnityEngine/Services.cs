@@ -11,13 +11,8 @@ namespace UnityEngine
     {
         private static string Text(object message) => message == null ? "Null" : message.ToString();
         public static void Log(object message) => Console.Out.WriteLine(Text(message));
-        public static void Log(object message, Object context) => Log(message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Console.Out.WriteLine("Warning: " + Text(message));
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Console.Out.WriteLine("Error: " + Text(message));
-        public static void LogError(object message, Object context) => LogError(message);
-        public static void LogException(Exception exception) => LogError(exception);
     }
 
     public static class Application
@@ -26,7 +21,7 @@ namespace UnityEngine
         public static bool isEditor => false;
         public static bool isPlaying => true;
         public static int targetFrameRate { get; set; } = -1;
-        public static string streamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+        public static string streamingAssetsPath { get; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 
         public static string persistentDataPath
         {
@@ -49,25 +44,15 @@ namespace UnityEngine
         }
 
         public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
-        public static void Quit() => Debug.Log("Application.Quit");
     }
 
     public static class PlayerPrefs
     {
         private static readonly Dictionary<string, object> values = new Dictionary<string, object>();
-        public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) => values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
         public static void SetInt(string key, int value) => values[key] = value;
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-        public static float GetFloat(string key, float defaultValue) => values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
-        public static void SetFloat(string key, float value) => values[key] = value;
-        public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
-        public static void SetString(string key, string value) => values[key] = value;
-        public static bool HasKey(string key) => values.ContainsKey(key);
-        public static void DeleteKey(string key) => values.Remove(key);
         public static void DeleteAll() => values.Clear();
-        public static void Save() { }
     }
 
     public static class QualitySettings
@@ -86,62 +71,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
     public sealed class SerializeField : Attribute { }
 
-    public abstract class PropertyAttribute : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
-    public class HeaderAttribute : PropertyAttribute
-    {
-        public readonly string header;
-        public HeaderAttribute(string header) => this.header = header;
-    }
-
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-    public class TooltipAttribute : PropertyAttribute
-    {
-        public readonly string tooltip;
-        public TooltipAttribute(string tooltip) => this.tooltip = tooltip;
-    }
-
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-    public sealed class RangeAttribute : PropertyAttribute
-    {
-        public readonly float min;
-        public readonly float max;
-
-        public RangeAttribute(float min, float max)
-        {
-            this.min = min;
-            this.max = max;
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class RequireComponent : Attribute
-    {
-        public Type m_Type0;
-        public Type m_Type1;
-        public Type m_Type2;
-        public RequireComponent(Type requiredComponent) => m_Type0 = requiredComponent;
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) => m_Type1 = requiredComponent2;
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) => m_Type2 = requiredComponent3;
-    }
-
-    [AttributeUsage(AttributeTargets.Class, Inherited = false, AllowMultiple = false)]
-    public sealed class DisallowMultipleComponent : Attribute { }
-
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-
-        public static ScriptableObject CreateInstance(Type type)
-        {
-            var so = (ScriptableObject)Activator.CreateInstance(type, true);
-            Messages.FillSerializedDefaults(so);
-            Messages.Call(so, "Awake");
-            Messages.Call(so, "OnEnable");
-            return so;
-        }
-    }
+    public class ScriptableObject : Object { }
 
     public sealed class Sprite : Object { }
 
@@ -150,14 +80,6 @@ namespace UnityEngine
     public class Material : Object
     {
         private Dictionary<string, float> floats = new Dictionary<string, float>();
-        public Material() { }
-
-        public Material(Material source)
-        {
-            floats = new Dictionary<string, float>(source.floats);
-            name = source.name;
-        }
-
         public void SetFloat(string name, float value) => floats[name] = value;
         public float GetFloat(string name) => floats.TryGetValue(name, out float value) ? value : 0f;
 
@@ -178,7 +100,6 @@ namespace UnityEngine
         }
 
         public T LoadAsset<T>(string name) where T : Object => null;
-        public void Unload(bool unloadAllLoadedObjects) => destroyed = true;
     }
 
     public class AudioSource : Behaviour
@@ -210,15 +131,12 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         private Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        private HashSet<string> triggers = new HashSet<string>();
         public void SetBool(string name, bool value) => bools[name] = value;
         public bool GetBool(string name) => bools.TryGetValue(name, out bool value) && value;
-        public void SetTrigger(string name) => triggers.Add(name);
 
         internal override void OnCloned()
         {
             bools = new Dictionary<string, bool>();
-            triggers = new HashSet<string>();
         }
     }
 
@@ -231,9 +149,6 @@ namespace UnityEngine
             get { return alphaValue; }
             set { alphaValue = Mathf.Clamp01(value); }
         }
-
-        public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 
     public class Renderer : Component
@@ -249,17 +164,14 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
-        public Vector2 offset { get; set; }
-        public Vector2 size { get; set; } = new Vector2(1f, 1f);
-
         internal bool Meets(Vector2 point, float radius)
         {
             Vector3 p = transform.position;
             Vector3 s = transform.lossyScale;
-            float cx = p.x + offset.x * s.x;
-            float cy = p.y + offset.y * s.y;
-            float hw = Math.Abs(size.x * s.x) / 2f;
-            float hh = Math.Abs(size.y * s.y) / 2f;
+            float cx = p.x;
+            float cy = p.y;
+            float hw = Math.Abs(s.x) / 2f;
+            float hh = Math.Abs(s.y) / 2f;
             float dx = point.x - Mathf.Clamp(point.x, cx - hw, cx + hw);
             float dy = point.y - Mathf.Clamp(point.y, cy - hh, cy + hh);
             return dx * dx + dy * dy <= radius * radius;
@@ -271,17 +183,8 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         private readonly Collider2D hitCollider;
-        private readonly Vector2 hitPoint;
-
-        internal RaycastHit2D(Collider2D hitCollider, Vector2 hitPoint)
-        {
-            this.hitCollider = hitCollider;
-            this.hitPoint = hitPoint;
-        }
-
-        public Collider2D collider => hitCollider;
+        internal RaycastHit2D(Collider2D hitCollider) => this.hitCollider = hitCollider;
         public Transform transform => hitCollider != null ? hitCollider.transform : null;
-        public Vector2 point => hitPoint;
         public static implicit operator bool(RaycastHit2D hit) => hit.hitCollider != null;
     }
 
@@ -308,14 +211,13 @@ namespace UnityEngine
                     }
                 }
             }
-            return best is null ? default(RaycastHit2D) : new RaycastHit2D(best, point);
+            return best is null ? default(RaycastHit2D) : new RaycastHit2D(best);
         }
     }
 
     public sealed class Camera : Behaviour
     {
-        public bool orthographic { get; set; } = true;
-        public float orthographicSize { get; set; } = 5f;
+        private const float orthographicSize = 5f;
 
         public static Camera main
         {
@@ -366,8 +268,6 @@ namespace UnityEngine
         private sealed class LocalUser : ILocalUser
         {
             public string id => "local";
-            public bool authenticated => false;
-            public void Authenticate(Action<bool> callback) => callback?.Invoke(false);
         }
 
         private sealed class Score : IScore
@@ -396,8 +296,6 @@ namespace UnityEngine.SocialPlatforms
     public interface ILocalUser
     {
         string id { get; }
-        bool authenticated { get; }
-        void Authenticate(Action<bool> callback);
     }
 
     public interface IScore
@@ -419,20 +317,12 @@ namespace UnityEngine.Analytics
 {
     public enum AnalyticsResult
     {
-        Ok,
-        NotInitialized,
-        AnalyticsDisabled,
-        TooManyItems,
-        SizeLimitReached,
-        TooManyRequests,
-        InvalidData,
-        UnsupportedPlatform
+        Ok
     }
 
     public static class AnalyticsEvent
     {
         public static AnalyticsResult ScreenVisit(string screenName, IDictionary<string, object> eventData = null) => Report("ScreenVisit " + screenName, eventData);
-        public static AnalyticsResult Custom(string customEventName, IDictionary<string, object> eventData = null) => Report("Custom " + customEventName, eventData);
 
         internal static AnalyticsResult Report(string text, IDictionary<string, object> eventData)
         {

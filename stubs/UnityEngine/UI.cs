@@ -7,14 +7,11 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     public class UnityEvent
     {
         private readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
 
         public void Invoke()
         {
@@ -47,23 +44,11 @@ namespace UnityEngine.EventSystems
         void OnPointerUp(PointerEventData eventData);
     }
 
-    public interface IPointerClickHandler : IEventSystemHandler
-    {
-        void OnPointerClick(PointerEventData eventData);
-    }
-
-    public class PointerEventData
-    {
-        public Vector2 position { get; set; }
-    }
+    public class PointerEventData { }
 
     public abstract class UIBehaviour : MonoBehaviour
     {
         protected virtual void Awake() { }
-        protected virtual void OnEnable() { }
-        protected virtual void Start() { }
-        protected virtual void OnDisable() { }
-        protected virtual void OnDestroy() { }
     }
 }
 
@@ -114,8 +99,6 @@ namespace UnityEngine.UI
             get { return textValue; }
             set { textValue = value ?? ""; }
         }
-
-        public int fontSize { get; set; } = 14;
     }
 
     public class ScrollRect : UIBehaviour
@@ -124,27 +107,11 @@ namespace UnityEngine.UI
         public RectTransform viewport { get; set; }
         public float horizontalNormalizedPosition { get; set; }
         public float verticalNormalizedPosition { get; set; }
-
-        public Vector2 normalizedPosition
-        {
-            get { return new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition); }
-            set
-            {
-                horizontalNormalizedPosition = value.x;
-                verticalNormalizedPosition = value.y;
-            }
-        }
     }
 
-    public class Button : UIBehaviour, IPointerClickHandler
+    public class Button : UIBehaviour
     {
         public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-        public bool interactable { get; set; } = true;
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (isActiveAndEnabled && interactable) onClick.Invoke();
-        }
     }
 }
