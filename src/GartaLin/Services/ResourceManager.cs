@@ -18,8 +18,7 @@ namespace GartaLin.Services
             OnEvent<LevelSettingsServiceLoadedEvent>().Subscribe(x =>
             {
                 stock.Clear();
-                int level = uFrameKernel.Container.Resolve<LevelSettingsService>().currentLevel;
-                Add(ConfigDatabase.GetProjectInstance().GetLevel(level).GetResources("resources"));
+                Add(uFrameKernel.Container.Resolve<LevelSettingsService>().GetConfig().GetResources("resources"));
             });
             OnEvent<PushResourcesCmd>().Subscribe(x => Add(x.resources));
         }
