@@ -13,7 +13,7 @@ namespace GartaLin.Tests
     {
         private static string Play(string button, bool fullVersion = false)
         {
-            PauseTests.LoadThroughPreloader(UIGlobalMapWindow.GetMapScene());
+            Game.LoadThroughPreloader(UIGlobalMapWindow.GetMapScene());
             PlayerPrefs.SetInt("full_version", fullVersion ? 1 : 0);
             Host.Click(button);
             Host.Click("Play");

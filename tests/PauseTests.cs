@@ -11,15 +11,6 @@ namespace GartaLin.Tests
 {
     public class PauseTests
     {
-        public static void LoadThroughPreloader(string scene, float wait = 3)
-        {
-            Game.Reset();
-            Scenes.Preloader();
-            Host.Wait(3);
-            PreloaderService.instance.LoadScene(scene);
-            Host.Wait(wait);
-        }
-
         private static void AssertPaused(bool paused, GameObject panel)
         {
             Assert.Equal(paused, panel.activeSelf);
@@ -31,7 +22,7 @@ namespace GartaLin.Tests
         [Fact]
         public void Skip_level_unlocks_the_next_button_in_the_saved_profile_and_loads_the_next_scene()
         {
-            LoadThroughPreloader("level9");
+            Game.LoadThroughPreloader("level9");
 
             Host.Click("ui-menu-button");
             Host.Click("Skip");
@@ -68,7 +59,7 @@ namespace GartaLin.Tests
         [Fact]
         public void Answering_no_to_the_restart_prompt_closes_it_and_loads_nothing()
         {
-            LoadThroughPreloader("level1");
+            Game.LoadThroughPreloader("level1");
             var kernel = uFrameKernel.Instance;
 
             Host.Click("ui-menu-button");

@@ -14,7 +14,7 @@ namespace GartaLin.Tests
         [Fact]
         public void LoadScene_fades_destroys_the_old_kernel_fills_the_bar_and_holds_the_panel_two_seconds()
         {
-            PauseTests.LoadThroughPreloader("level1");
+            Game.LoadThroughPreloader("level1");
             var preloader = PreloaderService.instance.transform;
             var panel = preloader.Find("preloader-panel").gameObject;
             var fader = preloader.Find("preloader-fade").GetComponent<Image>();
@@ -58,7 +58,7 @@ namespace GartaLin.Tests
         [Fact]
         public void Credits_build_one_block_per_line_and_close_on_a_key_only_after_two_seconds()
         {
-            PauseTests.LoadThroughPreloader("credits", 0);
+            Game.LoadThroughPreloader("credits", 0);
             while (Engine.ActiveScene != "credits")
             {
                 Host.Step();

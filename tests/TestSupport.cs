@@ -7,6 +7,7 @@ using UniRx;
 using uFrame.Kernel;
 using GartaLin.Classes;
 using GartaLin.Example;
+using GartaLin.Services;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -49,6 +50,18 @@ namespace GartaLin.Tests
             }
             SceneManager.LoadScene(scene);
             Host.Step(2);
+        }
+
+        /// <summary>
+        /// Starts from the preloader scene, as the program does, and loads the scene through it.
+        /// </summary>
+        public static void LoadThroughPreloader(string scene, float wait = 3)
+        {
+            Reset();
+            Scenes.Preloader();
+            Host.Wait(3);
+            PreloaderService.instance.LoadScene(scene);
+            Host.Wait(wait);
         }
 
         public static T Get<T>(string name)
