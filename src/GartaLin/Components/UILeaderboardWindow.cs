@@ -18,7 +18,6 @@ namespace GartaLin.Components
         }
 
         public Text listText;
-        public sScoreRecord[] records = new sScoreRecord[0];
 
         public void Awake()
         {
@@ -27,7 +26,6 @@ namespace GartaLin.Components
 
         public void OnScoresReceive(sScoreRecord[] records)
         {
-            this.records = records;
             listText.text = string.Empty;
             foreach (var record in records)
             {

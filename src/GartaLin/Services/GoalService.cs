@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using UniRx;
 using uFrame.Kernel;
@@ -13,11 +12,8 @@ namespace GartaLin.Services
     /// </summary>
     public class GoalService : SystemService
     {
-        public readonly List<BaseGoal> goals = new List<BaseGoal>();
-
         public override void Setup()
         {
-            goals.Clear();
             OnEvent<LevelSettingsServiceLoadedEvent>().Subscribe(x =>
             {
                 var config = uFrameKernel.Container.Resolve<LevelSettingsService>().GetConfig();
@@ -26,8 +22,7 @@ namespace GartaLin.Services
                 {
                     if (i < config.GetInt("goals", 0))
                     {
-                        goals.Add(BaseGoal.FromConfig(config, i));
-                        rows[i].goal = goals[i];
+                        rows[i].goal = BaseGoal.FromConfig(config, i);
                         rows[i].UpdateState();
                     }
                     else

@@ -99,7 +99,7 @@ namespace GartaLin.Services
             public float timeLeft;
         }
 
-        public readonly List<FloatResources> shown = new List<FloatResources>();
+        private readonly List<FloatResources> shown = new List<FloatResources>();
 
         public override void Setup()
         {

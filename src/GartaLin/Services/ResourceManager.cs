@@ -85,7 +85,7 @@ namespace GartaLin.Services
     /// </summary>
     public class HelperService : SystemService
     {
-        public readonly Dictionary<string, ResourceMapEntity> arrows = new Dictionary<string, ResourceMapEntity>();
+        private readonly Dictionary<string, ResourceMapEntity> arrows = new Dictionary<string, ResourceMapEntity>();
 
         public void ShowArrow(string guid, ResourceMapEntity target)
         {
