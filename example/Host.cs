@@ -21,7 +21,7 @@ namespace GartaLin.Example
     {
         public const float frame_c = 0.05f;
 
-        public const string usage_c = "commands: load SCENE | tap X Y | hold X Y | key NAME | click NAME | enter NAME | exit NAME | wait SECONDS";
+        public const string usage_c = "commands: load SCENE | tap X Y | hold X Y | key NAME | click NAME | enter NAME | exit NAME | down NAME | up NAME | wait SECONDS";
 
         public static TextWriter output = Console.Out;
 
@@ -96,20 +96,31 @@ namespace GartaLin.Example
             }
         }
 
-        public static void Pointer(string name, bool enter)
+        /// <summary>
+        /// Sends a pointer "enter", "exit", "down" or "up" to the handlers of a UI object.
+        /// </summary>
+        public static void Pointer(string name, string pointer)
         {
             var go = Find(name);
             if (go != null)
             {
                 foreach (var handler in go.GetComponents<MonoBehaviour>())
                 {
-                    if (enter && handler is IPointerEnterHandler)
+                    if (pointer == "enter" && handler is IPointerEnterHandler)
                     {
                         ((IPointerEnterHandler)handler).OnPointerEnter(new PointerEventData());
                     }
-                    if (!enter && handler is IPointerExitHandler)
+                    if (pointer == "exit" && handler is IPointerExitHandler)
                     {
                         ((IPointerExitHandler)handler).OnPointerExit(new PointerEventData());
+                    }
+                    if (pointer == "down" && handler is IPointerDownHandler)
+                    {
+                        ((IPointerDownHandler)handler).OnPointerDown(new PointerEventData());
+                    }
+                    if (pointer == "up" && handler is IPointerUpHandler)
+                    {
+                        ((IPointerUpHandler)handler).OnPointerUp(new PointerEventData());
                     }
                 }
                 Step();
@@ -148,9 +159,9 @@ namespace GartaLin.Example
             {
                 Click(words[1]);
             }
-            else if ((word == "enter" || word == "exit") && words.Length == 2)
+            else if ((word == "enter" || word == "exit" || word == "down" || word == "up") && words.Length == 2)
             {
-                Pointer(words[1], word == "enter");
+                Pointer(words[1], word);
             }
             else if (word == "wait" && words.Length == 2 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
             {

@@ -37,6 +37,10 @@ namespace GartaLin.Example
             {
                 Credits();
             }
+            else if (scene == "mainmenu")
+            {
+                MainMenu();
+            }
         }
 
         /// <summary>
@@ -173,6 +177,11 @@ namespace GartaLin.Example
             prompt.btnNo = Btn("No", prompt.panel.transform);
             var options = Root("ui-options", 0, 0, true).AddComponent<UIOptionsWindow>();
             options.panel = Make("options-panel", options.transform, 0, 0, true);
+            options.btnTutorials = Btn("Tutorials", options.panel.transform);
+            options.btnClose = Btn("Close", options.panel.transform);
+            var leaderboard = Make("ui-leaderboard", null, 0, 0, true);
+            leaderboard.SetActive(false);
+            leaderboard.AddComponent<UILeaderboardWindow>().listText = Label("leaderboard-text", leaderboard.transform);
 
             var goalRow = Root("goal-row", 0, 0, true);
             goalRow.AddComponent<Animator>();
@@ -224,6 +233,7 @@ namespace GartaLin.Example
             {
                 Root("worker" + i, -6, 0).AddComponent<WorkerEntity>();
             }
+            Root("builder", -6, 0).AddComponent<WorkerEntity>().workerType = WorkerEntity.eWorkerType.BUILDER;
 
             var kernel = Root("kernel").AddComponent<uFrameKernel>();
             var go = kernel.gameObject;
@@ -246,10 +256,14 @@ namespace GartaLin.Example
             go.AddComponent<FloatResourceVisualizer>();
             kernel.systemServices.AddRange(new SystemService[] { new PathService(), new LevelSettingsService(), new ResourceManager(), new SpellService(), new HelperService(), new ScoreService(), new GoalService() });
 
-            // What a level's own scripts would do: start a tutorial, a snow storm, a flash.
+            // What a level's own scripts would do: start a tutorial, a snow storm, a spell, a flash,
+            // show the leaderboard as the level's end screen.
             Btn("show-tutorial", null, () => tutorials.ShowTutorial(new TutorialTargetResourceMapEntity { target = rock }, NewTutorialService.eTutorialType.OBJECT));
             Btn("storm", null, () => kernel.Publish(new StartSnowStormEvent { tapCount = 3 }));
+            Btn("fast-output", null, () => kernel.Publish(new OnSpellStartedEvent { spellType = eSpellType.FAST_RESOURCES_OUTPUT }));
+            Btn("fast-output-end", null, () => kernel.Publish(new OnSpellStoppedEvent { spellType = eSpellType.FAST_RESOURCES_OUTPUT }));
             Btn("flash", null, () => flashImage.Flash());
+            Btn("leaderboard", null, () => leaderboard.SetActive(true));
             ActivateRoots();
         }
 
@@ -284,6 +298,18 @@ namespace GartaLin.Example
             Btn("MainMenu", window.transform, window.MainMenu);
             Btn("Leaderboard", window.transform, window.Leaderboard);
             Btn("RestorePurchases", window.transform, window.RestorePurchases);
+            ActivateRoots();
+        }
+
+        /// <summary>
+        /// The main menu's language button; its other buttons are the host's load command.
+        /// </summary>
+        public static void MainMenu()
+        {
+            Camera();
+            var language = Root("language-button", 0, 0, true).AddComponent<UILanguageButton>();
+            language.image = language.gameObject.AddComponent<Image>();
+            language.sprites = new[] { new Sprite { name = "en" }, new Sprite { name = "de" } };
             ActivateRoots();
         }
 

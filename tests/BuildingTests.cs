@@ -68,12 +68,10 @@ namespace GartaLin.Tests
         }
 
         [Fact]
-        public void A_task_on_the_sawmill_skips_the_day()
+        public void A_task_on_the_sawmill_skips_the_day_and_its_upgrade_hands_out_a_batch_only_under_the_spell()
         {
             Game.Load("level1");
             Game.Get<ResourceMapEntity>("rock").SimulateTaskComplete();
-            new GameObject("builder").AddComponent<WorkerEntity>().workerType = WorkerEntity.eWorkerType.BUILDER;
-            Publish(new PushResourcesCmd { resources = new[] { new Resource(Resource.eType.GOLD, 5) } });
             var sawmill = Game.Get<ProducingBuilding>("sawmill");
             Game.Tap("sawmill");
             Assert.NotNull(Game.Service<TaskService>().GetTaskForTarget(sawmill));
@@ -82,6 +80,14 @@ namespace GartaLin.Tests
             Host.Wait(2.5f);
             Assert.Null(Game.Service<TaskService>().GetTaskForTarget(sawmill));
             Assert.Equal(2, sawmill.level);
+            Assert.Equal(0, Materials());
+
+            Host.Wait(3);
+            Publish(new OnSpellStartedEvent { spellType = eSpellType.FAST_RESOURCES_OUTPUT });
+            Game.Tap("sawmill");
+            Host.Wait(2.5f);
+            Assert.Equal(3, sawmill.level);
+            Assert.Equal(2 + 2, Materials());
         }
 
         [Fact]

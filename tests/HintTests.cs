@@ -50,6 +50,8 @@ namespace GartaLin.Tests
             rock.Publish(new ShowHintCmd { target = rock, overrideRequire = new[] { new Resource(Resource.eType.FOOD, 3), new Resource(Resource.eType.FOOD, 4), new Resource(Resource.eType.GOLD, -1) } });
             var slots = Enumerable.Range(0, 3).Select(i => Text("container/require/slot" + i + "/count")).ToArray();
             Assert.Equal(new[] { false, true, true }, slots.Select(x => x.color == Color.red));
+            Game.Get<WorkerEntity>("builder").task = new TaskEntity();
+            Game.Service<ResourceManager>().Take(new[] { new Resource(Resource.eType.GOLD, 10) });
             rock.Publish(new ShowHintCmd { target = Game.Get<ProducingBuilding>("sawmill") });
             Assert.Equal(new[] { "1", "5" }, slots.Take(2).Select(x => x.text));
             Assert.All(slots.Take(2), x => Assert.Equal(Color.red, x.color));

@@ -1,21 +1,28 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using uFrame.Kernel;
 using Assets.Game.Components;
 using GartaLin.Classes;
 using GartaLin.Components;
 using GartaLin.Example;
+using GartaLin.Services;
 using Xunit;
 
 namespace GartaLin.Tests
 {
     public class MapTests
     {
-        private static string Play(string button, bool fullVersion = false)
+        private static string Play(int level, bool open = true, bool fullVersion = false)
         {
             Game.LoadThroughPreloader(UIGlobalMapWindow.GetMapScene());
+            var profile = UserProfileManager.GetInstance().GetCurrentProfile();
+            if (open)
+            {
+                profile.storage[profile.MODE_PREFIX(UILevelMapAdvancedButton.GetLevelKey(level))] = true;
+            }
             PlayerPrefs.SetInt("full_version", fullVersion ? 1 : 0);
-            Host.Click(button);
+            Host.Click("level" + level);
             Host.Click("Play");
             Host.Wait(3);
             return Engine.ActiveScene;
@@ -46,9 +53,10 @@ namespace GartaLin.Tests
         }
 
         [Fact]
-        public void Play_loads_the_level_of_the_clicked_button()
+        public void Play_loads_the_level_of_the_clicked_button_once_open_else_the_first_level()
         {
-            Assert.Equal("level2", Play("level2"));
+            Assert.Equal("level2", Play(2));
+            Assert.Equal("comics1", Play(2, false));
         }
 
         [Fact]
@@ -74,23 +82,23 @@ namespace GartaLin.Tests
         [Fact]
         public void Level_10_opens_the_purchase_screen_until_the_full_version_is_owned()
         {
-            Assert.Equal("appsell", Play("level10"));
-            Assert.Equal("level10", Play("level10", true));
+            Assert.Equal("appsell", Play(10));
+            Assert.Equal("level10", Play(10, fullVersion: true));
         }
 
         [Fact]
-        public void Scores_hold_five_fillers_from_the_gold_time_and_the_reported_scores_sorted()
+        public void A_level_result_is_listed_with_five_fillers_from_the_gold_time_when_the_leaderboard_opens()
         {
-            Game.Reset();
+            Game.Load("level1");
             UILeaderboardWindow.sScoreRecord[] scores = null;
             LeaderBoardsService.OnScoresReceive = x => scores = x;
             LeaderBoardsService.LoadScoresAndCheck(1);
             Assert.Equal(new[] { 900, 810, 450, 225, 135 }, scores.Select(x => x.score));
 
-            LeaderBoardsService.SendScore(1, 500);
+            uFrameKernel.EventAggregator.Publish(new ScoreData { pointsCount = 500 });
             LeaderBoardsService.SendScore(2, 5000);
-            LeaderBoardsService.LoadScores(1);
-            Assert.Equal(new[] { 900, 810, 500, 450, 225, 135 }, scores.Select(x => x.score));
+            Host.Click("leaderboard");
+            Assert.Equal("Anna 900\nBoris 810\nlocal 500\nClara 450\nDmitri 225\nElena 135\n", Game.Get<Text>("leaderboard-text").text);
         }
     }
 }

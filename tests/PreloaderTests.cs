@@ -49,6 +49,13 @@ namespace GartaLin.Tests
         }
 
         [Fact]
+        public void Main_menu_language_button_shows_the_chosen_languages_sprite()
+        {
+            Game.Load("mainmenu");
+            Assert.Equal("en", Game.Get<Image>("language-button").sprite.name);
+        }
+
+        [Fact]
         public void TR_answers_a_missing_key_with_the_key_itself()
         {
             Assert.Equal("Score: {0}", TR._("ui.map.score"));

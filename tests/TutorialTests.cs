@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Assets.Game.Components;
 using GartaLin.Classes;
 using GartaLin.Components;
 using GartaLin.Example;
@@ -57,14 +58,26 @@ namespace GartaLin.Tests
             Assert.False(window.activeSelf);
         }
 
+        private static void SwitchTutorialsInOptions()
+        {
+            Host.Click("ui-menu-button");
+            Host.Click("Options");
+            Host.Click("Tutorials");
+            Host.Click("Close");
+            Assert.False(Game.Get<UIOptionsWindow>("ui-options").panel.activeSelf);
+            Host.Click("Continue");
+        }
+
         [Fact]
-        public void No_prompt_shows_with_tutorials_off()
+        public void No_prompt_shows_once_tutorials_are_switched_off_in_options_until_switched_on()
         {
             Game.Load("level1");
-            OptionsManager.Tutorial = false;
             try
             {
+                SwitchTutorialsInOptions();
                 Assert.False(Show("rock").tutorialWindow.gameObject.activeSelf);
+                SwitchTutorialsInOptions();
+                Assert.True(Show("rock").tutorialWindow.gameObject.activeSelf);
             }
             finally
             {
@@ -91,7 +104,7 @@ namespace GartaLin.Tests
         {
             Game.Load("level1");
             var hint = Game.Get<UIHintable>("ui-menu-button");
-            Host.Pointer("ui-menu-button", true);
+            Host.Pointer("ui-menu-button", "enter");
             Host.Wait(0.4f);
             Assert.Equal(0, hint.hintGroup.alpha);
             Host.Wait(0.2f);
@@ -99,7 +112,7 @@ namespace GartaLin.Tests
             float alpha = hint.hintGroup.alpha;
             Host.Step();
             Assert.InRange(alpha, 0.01f, hint.hintGroup.alpha - 0.01f);
-            Host.Pointer("ui-menu-button", false);
+            Host.Pointer("ui-menu-button", "exit");
             Assert.False(hint.hintGroup.gameObject.activeSelf);
         }
 

@@ -1,11 +1,14 @@
 using UnityEngine;
 using UnityEngine.UI;
+using uFrame.Kernel;
 using GartaLin.Classes;
+using GartaLin.Services;
 
 namespace GartaLin.Components
 {
     /// <summary>
-    /// The level's leaderboard: shows the scores LeaderBoardsService hands over, one line each.
+    /// The level's leaderboard: once shown, asks for the current level's scores and lists the
+    /// ones LeaderBoardsService hands over, one line each.
     /// </summary>
     public class UILeaderboardWindow : MonoBehaviour
     {
@@ -22,6 +25,11 @@ namespace GartaLin.Components
         public void Awake()
         {
             LeaderBoardsService.OnScoresReceive = OnScoresReceive;
+        }
+
+        public void OnEnable()
+        {
+            LeaderBoardsService.LoadScores(uFrameKernel.Container.Resolve<LevelSettingsService>().currentLevel);
         }
 
         public void OnScoresReceive(sScoreRecord[] records)

@@ -7,8 +7,9 @@ using GartaLin.Components;
 namespace Assets.Game.Components
 {
     /// <summary>
-    /// A level button on the map; level 0 is always open, every other level once the profile
-    /// holds its key. A click selects it in the map window.
+    /// A level button on the map; level 0 and the buttons with no level number (puzzle, comics)
+    /// are always open, every other level once the profile holds its key. A click selects an open
+    /// button in the map window.
     /// </summary>
     public class UILevelMapAdvancedButton : MonoBehaviour
     {
@@ -42,7 +43,7 @@ namespace Assets.Game.Components
             get
             {
                 var profile = UserProfileManager.GetInstance().GetCurrentProfile();
-                return levelNum == 0 || profile.storage.ContainsKey(profile.MODE_PREFIX(GetLevelKey(levelNum))) ? eLevelState.OPEN : eLevelState.LOCKED;
+                return levelNum <= 0 || profile.storage.ContainsKey(profile.MODE_PREFIX(GetLevelKey(levelNum))) ? eLevelState.OPEN : eLevelState.LOCKED;
             }
         }
 
@@ -53,7 +54,13 @@ namespace Assets.Game.Components
 
         public void Awake()
         {
-            GetComponent<Button>().onClick.AddListener(() => GetComponentInParent<UIGlobalMapWindow>().Select(this));
+            GetComponent<Button>().onClick.AddListener(() =>
+            {
+                if (State == eLevelState.OPEN)
+                {
+                    GetComponentInParent<UIGlobalMapWindow>().Select(this);
+                }
+            });
         }
     }
 

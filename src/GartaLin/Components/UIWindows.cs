@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using GartaLin.Classes;
 using GartaLin.Components;
 
 namespace Assets.Game.Components
@@ -44,17 +45,21 @@ namespace Assets.Game.Components
     }
 
     /// <summary>
-    /// The options window, opened from the pause menu.
+    /// The options window, opened from the pause menu: its buttons switch tutorials and close it.
     /// </summary>
     public class UIOptionsWindow : MonoBehaviour
     {
         public static UIOptionsWindow instance;
 
         public GameObject panel;
+        public Button btnTutorials;
+        public Button btnClose;
 
         public void Awake()
         {
             instance = this;
+            btnTutorials.onClick.AddListener(() => OptionsManager.Tutorial = !OptionsManager.Tutorial);
+            btnClose.onClick.AddListener(() => panel.SetActive(false));
             panel.SetActive(false);
         }
 

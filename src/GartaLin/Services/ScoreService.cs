@@ -6,7 +6,7 @@ namespace GartaLin.Services
 {
     /// <summary>
     /// Keeps the best stars and score of each level in the profile; a lower result never
-    /// replaces a better one.
+    /// replaces a better one. Each result's points go to the level's leaderboard.
     /// </summary>
     public class ScoreService : SystemService
     {
@@ -37,6 +37,7 @@ namespace GartaLin.Services
                     profile.storage[scoreKey] = x.pointsCount;
                 }
                 UserProfileManager.GetInstance().Save();
+                LeaderBoardsService.SendScore(level, x.pointsCount);
             });
         }
     }

@@ -36,8 +36,8 @@ namespace GartaLin.Services
     /// <summary>
     /// Gives tasks to free workers. A pushed task takes the target's required resources and is
     /// PENDING; on the next frame its worker starts it (RUNNING); when the worker's interaction
-    /// has passed it is FINISHED and the target's produce goes to the stock. A cancel gives the
-    /// required resources back.
+    /// has passed it is FINISHED and the target's produce goes to the stock, unless the target is
+    /// a building (it produces by day). A cancel gives the required resources back.
     /// </summary>
     public class TaskService : SystemServiceMonoBehavior
     {
@@ -141,7 +141,10 @@ namespace GartaLin.Services
         {
             tasks.Remove(task);
             task.worker.task = null;
-            Publish(new PushResourcesCmd { resources = task.target.GetProduce() });
+            if (!(task.target is BaseBuilding))
+            {
+                Publish(new PushResourcesCmd { resources = task.target.GetProduce() });
+            }
             SetStatus(task, Task.eTaskStatus.FINISHED);
             Publish(new EventTaskCompleted());
         }
