@@ -6,14 +6,11 @@ namespace UniRx
 {
     public struct Unit
     {
-        public static readonly Unit Default = new Unit();
     }
 
     public interface IObserver<T>
     {
         void OnNext(T value);
-        void OnError(Exception error);
-        void OnCompleted();
     }
 
     public interface IObservable<T>
@@ -41,15 +38,6 @@ namespace UniRx
         public void OnNext(T value)
         {
             onNext(value);
-        }
-
-        public void OnError(Exception error)
-        {
-            throw error;
-        }
-
-        public void OnCompleted()
-        {
         }
     }
 

@@ -109,16 +109,6 @@ namespace uFrame.Kernel
             public bool removed;
         }
 
-        private class Disposer : IDisposable
-        {
-            public Action action;
-
-            public void Dispose()
-            {
-                action();
-            }
-        }
-
         private class EventObservable<T> : UniRx.IObservable<T>
         {
             public EventAggregator aggregator;
@@ -126,9 +116,8 @@ namespace uFrame.Kernel
 
             public IDisposable Subscribe(UniRx.IObserver<T> observer)
             {
-                var subscription = new Subscription { type = typeof(T), owner = owner, action = x => observer.OnNext((T)x) };
-                aggregator.subscriptions.Add(subscription);
-                return new Disposer { action = () => { subscription.removed = true; aggregator.subscriptions.Remove(subscription); } };
+                aggregator.subscriptions.Add(new Subscription { type = typeof(T), owner = owner, action = x => observer.OnNext((T)x) });
+                return null;
             }
         }
 

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine API (UnityEngine): the player loop driven by the host (Engine), Time, Input, Screen and scene loading.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -29,7 +28,7 @@ namespace UnityEngine
             {
                 if (!mb.Live || !mb.enabled || !mb.awoken || mb.started) continue;
                 mb.started = true;
-                if (Messages.Call(mb, "Start") is IEnumerator routine) mb.StartCoroutine(routine);
+                Messages.Call(mb, "Start");
             }
             foreach (MonoBehaviour mb in behaviours)
             {

@@ -112,7 +112,6 @@ namespace UnityEngine
         internal GameObject owner;
         public GameObject gameObject => owner;
         public Transform transform => owner?.transform;
-        internal virtual void OnCloned() { }
         public T GetComponent<T>() => owner.GetComponent<T>();
         public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>(false);
         public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>(false);
@@ -194,7 +193,6 @@ namespace UnityEngine
         {
             if (yieldFrame >= Time.frameCount) return false;
             if (waitFor is Coroutine inner) return inner.done;
-            if (waitFor is AsyncOperation op) return op.isDone;
             if (waitFor is WaitForSeconds) return Time.timeD >= resumeTime;
             return true;
         }
@@ -221,7 +219,6 @@ namespace UnityEngine
             waitFor = routine.Current;
             yieldFrame = Time.frameCount;
             if (waitFor is WaitForSeconds wait) resumeTime = Time.timeD + wait.seconds;
-            else if (waitFor is IEnumerator nested) waitFor = owner.StartCoroutine(nested);
         }
 
         private void Finish()
@@ -325,26 +322,13 @@ namespace UnityEngine
             }
         }
 
-        public static GameObject Find(string name)
-        {
-            bool fromRoot = name.StartsWith("/");
-            string[] parts = name.TrimStart('/').Split('/');
-            string rest = parts.Length > 1 ? string.Join("/", parts, 1, parts.Length - 1) : null;
-            foreach (GameObject go in Engine.objects)
-            {
-                if (!go.activeInHierarchy || go.name != parts[0]) continue;
-                if (fromRoot && go.transformRef.parentRef is not null) continue;
-                Transform found = rest == null ? go.transformRef : go.transformRef.Find(rest);
-                if (found is not null && found.owner.activeInHierarchy) return found.owner;
-            }
-            return null;
-        }
+        public static GameObject Find(string name) => Engine.objects.FirstOrDefault(go => go.activeInHierarchy && go.name == name);
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
         public Component AddComponent(Type componentType)
         {
-            if (typeof(Transform).IsAssignableFrom(componentType)) return componentType == typeof(RectTransform) ? MakeRectTransform() : transformRef;
+            if (typeof(Transform).IsAssignableFrom(componentType)) return transformRef;
             var component = (Component)Activator.CreateInstance(componentType, true);
             component.owner = this;
             components.Add(component);
@@ -354,23 +338,6 @@ namespace UnityEngine
                 if (activeInHierarchy && Engine.deferAwake == 0) Messages.Wake(mb);
             }
             return component;
-        }
-
-        private RectTransform MakeRectTransform()
-        {
-            if (transformRef is RectTransform existing) return existing;
-            Transform old = transformRef;
-            var rect = new RectTransform();
-            rect.owner = this;
-            rect.CopyFrom(old);
-            rect.parentRef = old.parentRef;
-            if (old.parentRef is not null) old.parentRef.children[old.parentRef.children.IndexOf(old)] = rect;
-            rect.children.AddRange(old.children);
-            foreach (Transform child in rect.children) child.parentRef = rect;
-            components[0] = rect;
-            old.destroyed = true;
-            transformRef = rect;
-            return rect;
         }
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
@@ -485,36 +452,12 @@ namespace UnityEngine
 
         private static void RepointFields(Component c, Dictionary<Object, Object> map)
         {
-            c.OnCloned();
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
             for (Type t = c.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
             {
                 foreach (FieldInfo field in t.GetFields(flags))
                 {
-                    object value = field.GetValue(c);
-                    if (value is Object o)
-                    {
-                        if (map.TryGetValue(o, out Object copy)) field.SetValue(c, copy);
-                    }
-                    else if (value is Events.UnityEvent)
-                    {
-                        field.SetValue(c, Activator.CreateInstance(value.GetType(), true));
-                    }
-                    else if (value is Array array && array.Rank == 1)
-                    {
-                        var copy = (Array)array.Clone();
-                        for (int i = 0; i < copy.Length; i++)
-                        {
-                            if (copy.GetValue(i) is Object element && map.TryGetValue(element, out Object mapped)) copy.SetValue(mapped, i);
-                        }
-                        field.SetValue(c, copy);
-                    }
-                    else if (value is IList list && value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(List<>))
-                    {
-                        var copy = (IList)Activator.CreateInstance(value.GetType());
-                        foreach (object element in list) copy.Add(element is Object e && map.TryGetValue(e, out Object mapped) ? mapped : element);
-                        field.SetValue(c, copy);
-                    }
+                    if (field.GetValue(c) is Object o && map.TryGetValue(o, out Object copy)) field.SetValue(c, copy);
                 }
             }
         }

@@ -108,18 +108,7 @@ namespace UnityEngine
 
         public void PlayOneShot(AudioClip clip)
         {
-            if (clip == null)
-            {
-                Debug.LogWarning("PlayOneShot was called with a null AudioClip.");
-            }
-            else if (!isActiveAndEnabled)
-            {
-                Debug.LogWarning("Can not play a disabled audio source");
-            }
-            else if (!mute)
-            {
-                Debug.Log("audio: play " + clip.name);
-            }
+            if (!mute) Debug.Log("audio: play " + clip.name);
         }
 
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
@@ -133,11 +122,6 @@ namespace UnityEngine
         private Dictionary<string, bool> bools = new Dictionary<string, bool>();
         public void SetBool(string name, bool value) => bools[name] = value;
         public bool GetBool(string name) => bools.TryGetValue(name, out bool value) && value;
-
-        internal override void OnCloned()
-        {
-            bools = new Dictionary<string, bool>();
-        }
     }
 
     public sealed class CanvasGroup : Behaviour
@@ -322,11 +306,10 @@ namespace UnityEngine.Analytics
 
     public static class AnalyticsEvent
     {
-        public static AnalyticsResult ScreenVisit(string screenName, IDictionary<string, object> eventData = null) => Report("ScreenVisit " + screenName, eventData);
+        public static AnalyticsResult ScreenVisit(string screenName, IDictionary<string, object> eventData = null) => Report("ScreenVisit " + screenName);
 
-        internal static AnalyticsResult Report(string text, IDictionary<string, object> eventData)
+        internal static AnalyticsResult Report(string text)
         {
-            if (eventData != null && eventData.Count > 0) text += " " + string.Join(", ", eventData.Select(p => p.Key + "=" + p.Value));
             Debug.Log("analytics: " + text);
             return AnalyticsResult.Ok;
         }
@@ -337,14 +320,10 @@ namespace UnityEngine.Analytics.Experimental
 {
     public static class AnalyticsEvent
     {
-        public static AnalyticsResult LevelFail(int levelIndex, string levelName = null, IDictionary<string, object> eventData = null) => Level("LevelFail", levelIndex, levelName, eventData);
-        public static AnalyticsResult LevelQuit(int levelIndex, string levelName = null, IDictionary<string, object> eventData = null) => Level("LevelQuit", levelIndex, levelName, eventData);
-        public static AnalyticsResult LevelSkip(int levelIndex, string levelName = null, IDictionary<string, object> eventData = null) => Level("LevelSkip", levelIndex, levelName, eventData);
+        public static AnalyticsResult LevelFail(int levelIndex, string levelName = null, IDictionary<string, object> eventData = null) => Level("LevelFail", levelIndex);
+        public static AnalyticsResult LevelQuit(int levelIndex, string levelName = null, IDictionary<string, object> eventData = null) => Level("LevelQuit", levelIndex);
+        public static AnalyticsResult LevelSkip(int levelIndex, string levelName = null, IDictionary<string, object> eventData = null) => Level("LevelSkip", levelIndex);
 
-        private static AnalyticsResult Level(string kind, int levelIndex, string levelName, IDictionary<string, object> eventData)
-        {
-            string text = kind + " " + levelIndex + (levelName != null ? " " + levelName : "");
-            return Analytics.AnalyticsEvent.Report(text, eventData);
-        }
+        private static AnalyticsResult Level(string kind, int levelIndex) => Analytics.AnalyticsEvent.Report(kind + " " + levelIndex);
     }
 }
