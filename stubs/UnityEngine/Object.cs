@@ -137,8 +137,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled => isEnabled && owner is not null && owner.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour

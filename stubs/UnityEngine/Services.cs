@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         private static string Text(object message) => message == null ? "Null" : message.ToString();
         public static void Log(object message) => Console.Out.WriteLine(Text(message));
-        public static void LogWarning(object message) => Console.Out.WriteLine("Warning: " + Text(message));
         public static void LogError(object message) => Console.Out.WriteLine("Error: " + Text(message));
     }
 
