@@ -60,9 +60,10 @@ namespace GartaLin.Tests
         }
 
         [Fact]
-        public void The_saved_selection_moves_on_past_the_bonus_levels_when_asked_but_not_from_53()
+        public void The_saved_selection_moves_on_past_the_bonus_levels_when_asked_but_not_from_53_and_one_past_the_end_is_the_last()
         {
             Assert.Equal(44, SelectedOnStart(39, 44));
+            Assert.Equal(54, SelectedOnStart(60, 54));
             Assert.Equal(53, SelectedOnStart(53, 54));
             Assert.Equal(39, SelectedOnStart(39, 44, false));
         }

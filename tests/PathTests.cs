@@ -57,6 +57,20 @@ namespace GartaLin.Tests
         }
 
         [Fact]
+        public void A_link_removal_with_no_PathData_still_announces_the_change()
+        {
+            Game.Reset();
+            var kernel = new GameObject("kernel");
+            kernel.SetActive(false);
+            kernel.AddComponent<uFrameKernel>().systemServices.Add(new PathService());
+            kernel.SetActive(true);
+            Host.Step(2);
+            var changed = Game.Capture<EventPathChanged>();
+            uFrameKernel.Instance.Publish(new PathRemoveObjectLinkCmd { target = kernel });
+            Assert.Single(changed);
+        }
+
+        [Fact]
         public void A_linked_point_blocks_passage_unless_it_is_the_start_or_target()
         {
             PathPoint[] p;

@@ -49,6 +49,18 @@ namespace GartaLin.Tests
         }
 
         [Fact]
+        public void A_load_started_while_time_stands_still_ends_and_shows_the_cursor()
+        {
+            Game.LoadThroughPreloader("level1");
+            Time.timeScale = 0;
+            PreloaderService.instance.LoadScene("level2");
+            Host.Wait(6);
+            Assert.Equal("level2", Engine.ActiveScene);
+            Assert.False(PreloaderService.instance.transform.Find("preloader-panel").gameObject.activeSelf);
+            Assert.True(Cursor.visible);
+        }
+
+        [Fact]
         public void Main_menu_language_button_shows_the_chosen_languages_sprite()
         {
             Game.Load("mainmenu");

@@ -140,7 +140,10 @@ namespace GartaLin
 
             OnEvent<PathRemoveObjectLinkCmd>().Subscribe(e =>
             {
-                pathData.RemoveObjectLink(e.target);
+                if(pathData != null)
+                {
+                    pathData.RemoveObjectLink(e.target);
+                }
                 // Every link removal publishes EventPathChanged, which makes OutlineHintService
                 // refresh its hint sprites.
                 Publish(new EventPathChanged());

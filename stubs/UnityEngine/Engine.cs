@@ -105,7 +105,7 @@ namespace UnityEngine
     public static class Time
     {
         internal static double timeD;
-        private static double unscaledD;
+        internal static double unscaledD;
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float time => (float)timeD;

@@ -172,6 +172,12 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) => this.seconds = seconds;
     }
 
+    public sealed class WaitForSecondsRealtime : YieldInstruction
+    {
+        internal readonly float seconds;
+        public WaitForSecondsRealtime(float seconds) => this.seconds = seconds;
+    }
+
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
@@ -192,6 +198,7 @@ namespace UnityEngine
             if (yieldFrame >= Time.frameCount) return false;
             if (waitFor is Coroutine inner) return inner.done;
             if (waitFor is WaitForSeconds) return Time.timeD >= resumeTime;
+            if (waitFor is WaitForSecondsRealtime) return Time.unscaledD >= resumeTime;
             return true;
         }
 
@@ -217,6 +224,7 @@ namespace UnityEngine
             waitFor = routine.Current;
             yieldFrame = Time.frameCount;
             if (waitFor is WaitForSeconds wait) resumeTime = Time.timeD + wait.seconds;
+            if (waitFor is WaitForSecondsRealtime real) resumeTime = Time.unscaledD + real.seconds;
         }
 
         private void Finish()

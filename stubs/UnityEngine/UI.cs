@@ -49,6 +49,7 @@ namespace UnityEngine.EventSystems
     public abstract class UIBehaviour : MonoBehaviour
     {
         protected virtual void Awake() { }
+        protected virtual void OnDestroy() { }
     }
 }
 

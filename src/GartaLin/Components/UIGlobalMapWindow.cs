@@ -163,7 +163,8 @@ namespace GartaLin.Components
 			UserProfile profile = UserProfileManager.GetInstance().GetCurrentProfile();
 
 			// This is an index into the sorted buttons array written by Play, not a level number.
-			int buttonSelectedId = profile.GetStorageInt("latest_map_button");
+			// An index past the last button, e.g. after the button set shrinks, selects the last one.
+			int buttonSelectedId = Mathf.Min(profile.GetStorageInt("latest_map_button"), buttons.Length - 1);
 			Vector3 position = Vector3.zero;
 			RectTransform parent = null;
 			bool isFound = false;

@@ -19,6 +19,16 @@ namespace GartaLin.Components
 			}
 		}
 
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+			if (Application.isPlaying)
+			{
+				// The clone from Awake belongs to this image alone.
+				Destroy(material);
+			}
+		}
+
 
 		public void Flash()
 		{

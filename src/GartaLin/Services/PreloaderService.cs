@@ -153,7 +153,7 @@ namespace GartaLin.Services
             float time = 0.0f;
             while (time < 1.0f)
             {
-                time += Time.deltaTime * speed;
+                time += Time.unscaledDeltaTime * speed;
 
                 if (time > 1.0f)
                 {
@@ -171,7 +171,7 @@ namespace GartaLin.Services
             float time = 1.0f;
             while (time > 0.0f)
             {
-                time -= Time.deltaTime * speed;
+                time -= Time.unscaledDeltaTime * speed;
 
                 if (time < 0.0f)
                 {
@@ -260,7 +260,7 @@ namespace GartaLin.Services
             // Keeps the screen up for at least 2 s. A load that took 0.5 s waits another 1.5 s.
             if (deltaTime < 2.0f)
             {
-                yield return new WaitForSeconds(2.0f - deltaTime);
+                yield return new WaitForSecondsRealtime(2.0f - deltaTime);
             }
 
             if (fadeTransition)
