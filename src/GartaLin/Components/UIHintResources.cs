@@ -48,7 +48,7 @@ namespace GartaLin.Components {
         }
 
         private UIHintResourceSlot[] slots;
-		private readonly Color mColor = new Color(0.141176477f, 0.0352941193f, 0.00392156886f, 255f);
+		private readonly Color textColor = new Color(0.141176477f, 0.0352941193f, 0.00392156886f, 255f);
 
 		public void Awake()
 		{
@@ -59,12 +59,12 @@ namespace GartaLin.Components {
 		/// Slot 0 shows one worker of the given type, red when none is available. A click shows
 		/// "-1" if none is available, or hides the slot if one is.
 		/// </summary>
-		void BrotherHandler(UIHintResourceSlot slot, WorkerEntity.eWorkerType workerType, bool click)
+		void WorkerSlotHandler(UIHintResourceSlot slot, WorkerEntity.eWorkerType workerType, bool click)
 		{
 			slot.gameObject.SetActive(true);
 			slot.SetText("1");            
 			slot.SetIcon("Icons/SimpleResources/" + workerType.ToString().ToLower());
-			slot.SetTextColor(mColor);
+			slot.SetTextColor(textColor);
 
 			if(!workerManager.IsHaveWorker(workerType))
 			{
@@ -109,7 +109,7 @@ namespace GartaLin.Components {
 						slots[i].gameObject.SetActive(true);
 						slots[i].SetText(resources[i].Count.ToString());
 						slots[i].SetIcon("Icons/SimpleResources/" + resources[i].Type.ToString().ToLower());
-						slots[i].SetTextColor(mColor);
+						slots[i].SetTextColor(textColor);
 
 						if(checkResources)
 						{
@@ -130,7 +130,7 @@ namespace GartaLin.Components {
 				// Other worker types reserve slot 0 and shift resources up by one. With 2
 				// resources, slots 1 and 2 are used and the rest are hidden. At least one slot is
 				// needed.
-				BrotherHandler(slots[0], workerType, click);
+				WorkerSlotHandler(slots[0], workerType, click);
 
 				for(int i = 1; i < slots.Length; ++i)
 				{
@@ -139,7 +139,7 @@ namespace GartaLin.Components {
 						slots[i].gameObject.SetActive(true);
 						slots[i].SetText(resources[i - 1].Count.ToString());
 						slots[i].SetIcon("Icons/SimpleResources/" + resources[i - 1].Type.ToString().ToLower());
-						slots[i].SetTextColor(mColor);
+						slots[i].SetTextColor(textColor);
 
 						if(checkResources)
 						{
