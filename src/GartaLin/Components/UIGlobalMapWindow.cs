@@ -132,13 +132,13 @@ namespace GartaLin.Components
 
 		public static int GetStarsCount(UserProfile profile)
 		{
-			int key = 0;
+			int stars = 0;
 			// Only level indices 0..99 are counted.
 			for(int i = 0; i < 100; ++i)
 			{
-				key += profile.GetStorageObject<int>(profile.MODE_PREFIX(ScoreService.GetKeyBestStarsRecord(i)));
+				stars += profile.GetStorageObject<int>(profile.MODE_PREFIX(ScoreService.GetKeyBestStarsRecord(i)));
 			}
-			return key;
+			return stars;
 		}
 
 
@@ -253,13 +253,13 @@ namespace GartaLin.Components
 
 		public int GetScore()
 		{
-			int copies = 0;
+			int score = 0;
 			// The score only sums levels 0..59.
 			for(int i = 0; i < 60; ++i)
 			{
-				copies += UserProfileManager.instance.GetCurrentProfile().GetScore(i);
+				score += UserProfileManager.instance.GetCurrentProfile().GetScore(i);
 			}
-			return copies;
+			return score;
 		}
 
 		public void Play()
