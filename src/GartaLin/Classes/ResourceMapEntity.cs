@@ -29,7 +29,7 @@ namespace GartaLin.Classes
         public string guid;
     }
 
-    public class SetArrorEvent
+    public class SetArrowEvent
     {
         public bool enabled;
         public string guid;
@@ -235,9 +235,8 @@ namespace GartaLin.Classes
                 {
                     Extensions.AnimateShaderHighlight(this);
                 }
-                // The int 7 and float 15 resolve to the float overload, giving the same 7 to 15
-                // second range as Awake.
-                ah_timeout = UnityEngine.Random.Range(7, max_ah_timeout_c);
+                // The same 7 to 15 second range as Awake.
+                ah_timeout = UnityEngine.Random.Range(min_ah_timeout_c, max_ah_timeout_c);
             }
         }
 
@@ -782,9 +781,9 @@ namespace GartaLin.Classes
 
         public eSoundMode GetInteractSoundMode()
         {
-            // A soundmode above 0 maps to enum value 0, anything else to 1. The default of 0
-            // therefore gives 1.
-            return (eSoundMode)(config.GetInt("soundmode", 0) > 0 ? 0 : 1);
+            // A soundmode above 0 gives LOOP, anything else ONCE. The default of 0 therefore
+            // gives ONCE.
+            return config.GetInt("soundmode", 0) > 0 ? eSoundMode.LOOP : eSoundMode.ONCE;
         }
 
         public string GetInteractSoundKey()
