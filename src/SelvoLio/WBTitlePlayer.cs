@@ -46,7 +46,7 @@ namespace SelvoLio
 					
 					if(System.Array.IndexOf(customTags, parts[0]) < 0)
 					{
-						GameObject obj = Instantiate(blockSource) as GameObject;
+						GameObject obj = Instantiate(blockSource);
 						obj.transform.GetComponent<RectTransform>().SetParent(blockSource.transform.parent.GetComponent<RectTransform>());
 						
 						obj.transform.Find("left").GetComponent<Text>().text = parts[0];
@@ -62,7 +62,7 @@ namespace SelvoLio
 						// customSources is indexed in parallel with customTags, so it needs at
 						// least as many entries.
 						int index = System.Array.IndexOf(customTags, parts[0]);
-						GameObject obj = Instantiate(customSources[index]) as GameObject;
+						GameObject obj = Instantiate(customSources[index]);
 						obj.transform.GetComponent<RectTransform>().SetParent(customSources[index].transform.parent.GetComponent<RectTransform>());
 					}
 				}
