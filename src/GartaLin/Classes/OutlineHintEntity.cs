@@ -10,11 +10,6 @@ namespace GartaLin.Classes
     /// </summary>
     public class OutlineHintEntity : Entity
     {
-        public static class HintType
-        {
-            public const eHintType NONE = eHintType.NONE;
-        }
-
         public IOutlineHintable target;
         public SpriteRenderer spriteRenderer;
 

@@ -233,7 +233,7 @@ namespace GartaLin.Services
         private void Show(IOutlineHintable target)
         {
             // Targets whose hint type is NONE never get a hint.
-            if (target.GetHintType() == Classes.OutlineHintEntity.HintType.NONE)
+            if (target.GetHintType() == Classes.eHintType.NONE)
             {
                 return;
             }
